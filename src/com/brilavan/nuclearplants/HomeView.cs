@@ -7,6 +7,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Support.V4.Widget;
+using Android.Support.V4.View;
 using Android.Support.Design.Widget;
 using com.brilavan.utils;
 using Flurry.Analytics;

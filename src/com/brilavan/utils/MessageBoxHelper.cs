@@ -1,6 +1,10 @@
 using System;
 using Android.Content;
 using Android.App;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
 
 namespace com.brilavan.utils
 {
@@ -62,5 +66,36 @@ namespace com.brilavan.utils
         {
             Show(context, new Action<bool>(b => { }), messageBoxText, caption, MessageBoxButton.OK);
         }
+    }
+
+	/// <summary>
+	/// None means no choice was made.
+	/// </summary>
+	public enum MessageBoxResult
+	{
+      None,
+      OK,
+      Cancel,
+      Yes,
+      No
+	}
+
+	public enum MessageBoxButton
+	{
+		OK,
+		OKCancel,
+		YesNo,
+		YesNoCancel
+	}
+
+    /// <summary>
+    /// Keys for button captions, separate from the results they return.
+    /// </summary>
+    public enum MessageBoxButtonText
+    {
+        Ok,
+        Cancel,
+        Yes,
+        No
     }
 }

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Text;
 using Android.Widget;
 using Android.Content;
-using NuclearPlants.Android;
 using Android.Content.PM;
 using Android.Util;
 using Android.Support.V7.Widget;

@@ -30,8 +30,18 @@ namespace Launcher
 		/// <summary>Starts the app in a fresh load context, as a new process would; returns what it printed.</summary>
 		public string Start()
 		{
-			var app = new AssemblyLoadContext("app").LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "NuclearPlants.Android.dll"));
+			var app = new AppLoadContext().LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "NuclearPlants.Android.dll"));
 			return Capture(() => ActivityThread.Start(app, _dataDir));
+		}
+
+		/// <summary>The app with its own libraries; only the platform is shared with the device.</summary>
+		class AppLoadContext : AssemblyLoadContext
+		{
+			protected override Assembly Load(AssemblyName name)
+			{
+				var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+				return name.Name != "Mono.Android" && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+			}
 		}
 
 		/// <summary>Carries out one command line and returns what it printed.</summary>

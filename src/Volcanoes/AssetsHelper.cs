@@ -18,14 +18,11 @@ namespace Volcanoes
             string path = Path.Combine(ApplicationContext.FilesDir.AbsolutePath, DatabaseName);
             if (!File.Exists(path))
             {
-                // Copy under a temporary name first, so an interrupted copy is not taken for the database.
-                string temp = path + ".tmp";
                 using (Stream source = ApplicationContext.Assets.Open(DatabaseName))
-                using (FileStream target = File.Create(temp))
+                using (FileStream target = File.Create(path))
                 {
                     source.CopyTo(target);
                 }
-                File.Move(temp, path);
             }
             return path;
         }

@@ -82,11 +82,7 @@ namespace Android.Content
 		}
 	}
 
-	public class DialogClickEventArgs : EventArgs
-	{
-		internal DialogClickEventArgs(int which) { Which = which; }
-		public int Which { get; }
-	}
+	public class DialogClickEventArgs : EventArgs { }
 
 	public interface ISharedPreferencesOnSharedPreferenceChangeListener
 	{
@@ -213,7 +209,7 @@ namespace Android
 
 namespace Android.App
 {
-	public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
+	public enum Result { Canceled = 0, Ok = -1 }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ApplicationAttribute : Attribute { }
@@ -254,7 +250,6 @@ namespace Android.App
 
 		public Android.Content.Intent Intent { get; set; }
 		public string Title { get; set; }
-		public Application Application { get { return ActivityThread.App; } }
 		public FragmentManager FragmentManager { get { return Platform; } }
 		public LayoutInflater LayoutInflater { get { return new LayoutInflater(this, null); } }
 		public MenuInflater MenuInflater { get { return new MenuInflater(); } }
@@ -352,7 +347,6 @@ namespace Android.App
 		void Pause();
 		void Destroy();
 		int ContainerId { get; }
-		View View { get; }
 		bool HasMenu { get; }
 		void CreateMenu(IMenu menu);
 		bool ItemSelected(IMenuItem item);
@@ -437,7 +431,6 @@ namespace Android.App
 	public class Fragment : Java.Lang.Object, IFragment
 	{
 		Activity _activity;
-		View _view;
 		bool _resumed;
 		int _container;
 		readonly FragmentHost _children = new FragmentHost();
@@ -455,12 +448,11 @@ namespace Android.App
 		public void StartActivity(Android.Content.Intent intent) { _activity.StartActivity(intent); }
 
 		void IFragment.Attach(Activity activity, int containerId) { _activity = activity; _container = containerId; OnCreate(null); }
-		View IFragment.CreateView(ViewGroup container) { return _view = OnCreateView(new LayoutInflater(_activity, _children), container, null); }
+		View IFragment.CreateView(ViewGroup container) { return OnCreateView(new LayoutInflater(_activity, _children), container, null); }
 		void IFragment.Resume() { if (!_resumed) { _resumed = true; OnResume(); } }
 		void IFragment.Pause() { if (_resumed) { _resumed = false; OnPause(); } }
 		void IFragment.Destroy() { OnDestroy(); }
 		int IFragment.ContainerId { get { return _container; } }
-		View IFragment.View { get { return _view; } }
 		bool IFragment.HasMenu { get { return false; } }
 		void IFragment.CreateMenu(IMenu menu) { }
 		bool IFragment.ItemSelected(IMenuItem item) { return false; }
@@ -478,7 +470,7 @@ namespace Android.App
 			if (!Buttons.TryGetValue(button, out var b))
 				return false;
 			ActivityThread.Dialog = null;
-			b.Handler?.Invoke(this, new Android.Content.DialogClickEventArgs(button == "ok" ? -1 : -2));
+			b.Handler?.Invoke(this, new Android.Content.DialogClickEventArgs());
 			return true;
 		}
 
@@ -515,21 +507,16 @@ namespace Android.Preferences
 		public string Title { get; set; }
 		public string Summary { get; set; }
 		public event EventHandler<PreferenceClickEventArgs> PreferenceClick;
-		internal void Click() { PreferenceClick?.Invoke(this, new PreferenceClickEventArgs(this)); }
+		internal void Click() { PreferenceClick?.Invoke(this, new PreferenceClickEventArgs()); }
 
-		public class PreferenceClickEventArgs : EventArgs
-		{
-			internal PreferenceClickEventArgs(Preference preference) { Preference = preference; }
-			public Preference Preference { get; }
-			public bool Handled { get; set; }
-		}
+		public class PreferenceClickEventArgs : EventArgs { }
 	}
 
 	public class CheckBoxPreference : Preference { }
 
 	public class ListPreference : Preference
 	{
-		internal string[] Entries, EntryValues;
+		internal string[] EntryValues;
 	}
 
 	public class PreferenceScreen : Preference
@@ -548,7 +535,7 @@ namespace Android.Preferences
 			foreach (var e in Android.App.ActivityThread.LoadXml("layout", preferencesResId).Elements())
 			{
 				string Attr(string name) => e.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
-				var p = e.Name.LocalName == "ListPreference" ? new ListPreference { Entries = Android.App.ActivityThread.GetArray(Attr("entries")), EntryValues = Android.App.ActivityThread.GetArray(Attr("entryValues")) }
+				var p = e.Name.LocalName == "ListPreference" ? new ListPreference { EntryValues = Android.App.ActivityThread.GetArray(Attr("entryValues")) }
 					: e.Name.LocalName == "CheckBoxPreference" ? new CheckBoxPreference() : new Preference();
 				p.Key = Attr("key");
 				p.Title = Android.App.ActivityThread.Resolve(Attr("title"));

@@ -46,7 +46,6 @@ namespace Xamarin.InAppBilling
 
 		public event OnConnectedDelegate OnConnected;
 		public InAppBillingHandler BillingHandler { get; private set; }
-		public bool Connected { get; private set; }
 
 		/// <summary>Connects from the UI queue, as the service binding does.</summary>
 		public void Connect()
@@ -54,12 +53,11 @@ namespace Xamarin.InAppBilling
 			ActivityThread.Post(() =>
 			{
 				BillingHandler = new InAppBillingHandler(_activity);
-				Connected = true;
 				OnConnected?.Invoke();
 			});
 		}
 
-		public void Disconnect() { Connected = false; }
+		public void Disconnect() { }
 	}
 
 	public class InAppBillingHandler

@@ -123,7 +123,7 @@ namespace Android.Gms.Maps
 		public void MoveCamera(CameraUpdate update)
 		{
 			CameraPosition = new CameraPosition(update.Target, update.Zoom ?? CameraPosition.Zoom);
-			ActivityThread.Post(() => CameraChange?.Invoke(this, new CameraChangeEventArgs(CameraPosition)));
+			ActivityThread.Post(() => CameraChange?.Invoke(this, new CameraChangeEventArgs()));
 		}
 
 		/// <summary>The view that the app's adapter builds for the open info window.</summary>
@@ -141,16 +141,9 @@ namespace Android.Gms.Maps
 			View GetInfoContents(Marker marker);
 		}
 
-		public class MyLocationButtonClickEventArgs : EventArgs
-		{
-			public bool Handled { get; set; }
-		}
+		public class MyLocationButtonClickEventArgs : EventArgs { }
 
-		public class CameraChangeEventArgs : EventArgs
-		{
-			internal CameraChangeEventArgs(CameraPosition position) { Position = position; }
-			public CameraPosition Position { get; }
-		}
+		public class CameraChangeEventArgs : EventArgs { }
 
 		public class InfoWindowClickEventArgs : EventArgs
 		{

@@ -14,7 +14,7 @@ using System.Xml.Linq;
 
 namespace Android.Runtime
 {
-	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+	public enum JniHandleOwnership { DoNotTransfer = 0 }
 
 	[AttributeUsage(AttributeTargets.Assembly)]
 	public sealed class ResourceDesignerAttribute : Attribute
@@ -46,7 +46,6 @@ namespace Java.IO
 	{
 		internal File(string path) { AbsolutePath = path; Directory.CreateDirectory(path); }
 		public string AbsolutePath { get; }
-		public string Path { get { return AbsolutePath; } }
 	}
 }
 

@@ -42,7 +42,6 @@ namespace Android.Support.V4.App
 	public class Fragment : Java.Lang.Object, IFragment
 	{
 		FragmentActivity _activity;
-		View _view;
 		bool _resumed;
 		int _container;
 		readonly FragmentHost _children = new FragmentHost();
@@ -63,12 +62,11 @@ namespace Android.Support.V4.App
 		public void StartActivity(Android.Content.Intent intent) { _activity.StartActivity(intent); }
 
 		void IFragment.Attach(Android.App.Activity activity, int containerId) { _activity = (FragmentActivity)activity; _container = containerId; OnCreate(null); }
-		View IFragment.CreateView(ViewGroup container) { return _view = OnCreateView(new LayoutInflater(_activity, _children), container, null); }
+		View IFragment.CreateView(ViewGroup container) { return OnCreateView(new LayoutInflater(_activity, _children), container, null); }
 		void IFragment.Resume() { if (!_resumed) { _resumed = true; OnResume(); } }
 		void IFragment.Pause() { if (_resumed) { _resumed = false; OnPause(); } }
 		void IFragment.Destroy() { OnDestroy(); _activity = null; }
 		int IFragment.ContainerId { get { return _container; } }
-		View IFragment.View { get { return _view; } }
 		bool IFragment.HasMenu { get { return HasOptionsMenu; } }
 		void IFragment.CreateMenu(IMenu menu) { OnCreateOptionsMenu(menu, new MenuInflater()); }
 		bool IFragment.ItemSelected(IMenuItem item) { return OnOptionsItemSelected(item); }
@@ -137,7 +135,6 @@ namespace Android.Support.Design.Widget
 		{
 			internal NavigationItemSelectedEventArgs(IMenuItem menuItem) { MenuItem = menuItem; }
 			public IMenuItem MenuItem { get; }
-			public bool Handled { get; set; }
 		}
 	}
 }

@@ -133,11 +133,7 @@ namespace Android.Views
 
 namespace Android.Text
 {
-	public class TextChangedEventArgs : EventArgs
-	{
-		internal TextChangedEventArgs(string text) { Text = text; }
-		public IEnumerable<char> Text { get; }
-	}
+	public class TextChangedEventArgs : EventArgs { }
 }
 
 namespace Android.Widget
@@ -152,7 +148,7 @@ namespace Android.Widget
 		public string Text
 		{
 			get { return _text; }
-			set { _text = value ?? string.Empty; TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(_text)); }
+			set { _text = value ?? string.Empty; TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs()); }
 		}
 	}
 
@@ -190,9 +186,8 @@ namespace Android.Widget
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			internal ItemClickEventArgs(int position) { Position = position; Id = position; }
+			internal ItemClickEventArgs(int position) { Position = position; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 	}
 

@@ -166,7 +166,6 @@ namespace Android.App
 			Fix = null;
 			_queue = new BlockingCollection<Action>();
 			_uiThread = Environment.CurrentManagedThreadId;
-			SynchronizationContext.SetSynchronizationContext(new UiContext());
 			_ids = null;
 			_strings = null;
 			Android.Preferences.PreferenceManager.Reset();
@@ -219,11 +218,6 @@ namespace Android.App
 			}
 			foreach (var a in Stack.ToList())
 				a.ExecutePendingTransactions();
-		}
-
-		class UiContext : SynchronizationContext
-		{
-			public override void Post(SendOrPostCallback d, object state) { ActivityThread.Post(() => d(state)); }
 		}
 
 		internal static void StartActivity(Android.Content.Intent intent)

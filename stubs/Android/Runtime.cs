@@ -176,7 +176,7 @@ namespace Android.App
 				: (Application)Activator.CreateInstance(appType, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
 			App.OnCreate();
 			var main = types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-			Launch(new Android.Content.Intent(App, main));
+			Run(() => Launch(new Android.Content.Intent(App, main)));
 			RunQueue();
 		}
 

@@ -1,4 +1,7 @@
 // Runs the app's jobs on the stand-in device, as a user types them.
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.Json;
 using Launcher;
 using Xamarin.InAppBilling;
@@ -63,13 +66,17 @@ public class AppTests : IDisposable
 	[Fact]
 	public void MapShowsEachPlantWithItsIconSnippetAndTwoCircles()
 	{
-		var map = Run(Start(), "screen");
+		var device = Start();
+		var map = Run(device, "screen");
 		Assert.Contains("marker \"Diablo Canyon\" snippet \"Reactors: 2 / Power: 2256 MW / Tap for more info\" icon location_1", map);
 		Assert.Contains("marker \"Rancho Seco\" snippet \"Reactors: 1 / Power: 913 MW\" icon location_2", map);
 		Assert.Contains("circle 35.21,-120.86 radius 16000 m", map);
 		Assert.Contains("circle 35.21,-120.86 radius 80000 m", map);
-		Assert.Equal(12, map.Split("  marker ").Length - 1);
-		Assert.Equal(24, map.Split("  circle ").Length - 1);
+		foreach (var shown in new[] { map, Run(device, "menu menu_settings", "back", "screen") })
+		{
+			Assert.Equal(12, shown.Split("  marker ").Length - 1);
+			Assert.Equal(24, shown.Split("  circle ").Length - 1);
+		}
 	}
 
 	[Fact]
@@ -111,6 +118,23 @@ public class AppTests : IDisposable
 		Assert.Equal(3, shown.Split("icon qtable\n").Length - 1);
 		Assert.Equal(3, Run(device, "menu menu_settings", "pref show_earthquakes false", "back", "screen").Split("icon qtable hidden").Length - 1);
 		Assert.Equal(3, Run(device, "menu menu_settings", "pref show_earthquakes true", "back", "screen").Split("icon qtable\n").Length - 1);
+	}
+
+	[Fact]
+	public void QuakesArrivingAfterTheMapIsLeftAreDropped()
+	{
+		using var feed = new TcpListener(IPAddress.Loopback, 0);
+		feed.Start();
+		var device = Start("http://127.0.0.1:" + ((IPEndPoint)feed.LocalEndpoint).Port);
+		Run(device, "menu menu_settings", "pref show_earthquakes true", "back", "nav nav_search");
+		for (int i = 0; i < 2; i++) // the start-up message, then the quake feed
+		{
+			using var client = feed.AcceptTcpClient();
+			if (new StreamReader(client.GetStream()).ReadLine().Contains(".geojson"))
+				client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n\r\n" +
+					"{\"features\":[{\"properties\":{\"place\":\"Fiji\",\"mag\":5.1,\"time\":0},\"geometry\":{\"coordinates\":[178.0,-18.0,10]}}]}"));
+		}
+		Assert.Contains("searchList 12 rows", Run(device, "screen"));
 	}
 
 	[Fact]

@@ -49,6 +49,8 @@ namespace com.brilavan.nuclearplants
         public void OnMapReady(GoogleMap googleMap)
         {
             map = googleMap;
+            // A new map holds none of the plant markers kept from an earlier map.
+            nuclearMarkers.Clear();
             map.MyLocationEnabled = true;
             map.SetInfoWindowAdapter(new CustomInfoWindowAdapter(this));
             map.UiSettings.CompassEnabled = true;
@@ -265,8 +267,8 @@ namespace com.brilavan.nuclearplants
         /// </summary>
         bool prevShowQuakes = false;
         /// <summary>
-        /// Marker options are static and are built once per process. Plant markers are still added
-        /// to the map on every LoadMarkers call.
+        /// Marker options are static and are built once per process. Plant markers are added to
+        /// each map once.
         /// </summary>
         static List<MarkerOptions> nuclearMarkerOptions = null;
         List<Marker> quakeMarkers = new List<Marker>();
@@ -415,10 +417,10 @@ namespace com.brilavan.nuclearplants
                             List<MarkerOptions> markerOptions = new List<MarkerOptions>();
                             RecentQuakes = QuakesRepository.GetQuakesList();
 
-                            // A null map or a failed fetch just drops this load, but
-                            // prevShowQuakes is already true, so no retry happens until the
-                            // setting toggles.
-                            if (RecentQuakes == null || map == null) //This may happen if the type of map changes
+                            // A null map, a failed fetch or a fragment detached meanwhile just drops
+                            // this load, but prevShowQuakes is already true, so no retry happens
+                            // until the setting toggles.
+                            if (RecentQuakes == null || map == null || Activity == null) //This may happen if the type of map changes
                                 return;
                             foreach (QuakeInfo quake in RecentQuakes)
                             {
@@ -518,25 +520,30 @@ namespace com.brilavan.nuclearplants
                 }
             }
 
-            //Execute back to the main thread, but here, add the results to the map. 
-            Activity.RunOnUiThread(() =>
+            // Markers and circles go on this map once; a later call, as on resume, only applies
+            // the selection below.
+            if (nuclearMarkers.Count == 0)
             {
-                foreach (MarkerOptions m in nuclearMarkerOptions)
+                //Execute back to the main thread, but here, add the results to the map. 
+                Activity.RunOnUiThread(() =>
                 {
-                    Marker marker = map.AddMarker(m);
-                    nuclearMarkers.Add(marker);
+                    foreach (MarkerOptions m in nuclearMarkerOptions)
+                    {
+                        Marker marker = map.AddMarker(m);
+                        nuclearMarkers.Add(marker);
+                    }
+                });
+
+
+                foreach (var location in locations)
+                {
+                    // Radii are in km: 16 km is about 10 miles and 80 km is about 50 miles. Colours
+                    // are ARGB: a half-opaque stroke and a fill at alpha 0x0D, which is about 5%
+                    // opacity.
+                    AddCircle(0x7FFF0000, 0x0DFF0000, new LatLng(location.Latitude, location.Longitude), 16); // 10 miles
+                    AddCircle(0x7FFFFF00, 0x0DFFFF00, new LatLng(location.Latitude, location.Longitude), 80); // 50 miles
+                    //I havent found any evacuation zone around nuclear plants, so we are using CTBTO 
                 }
-            });
-
-
-            foreach (var location in locations)
-            {
-                // Radii are in km: 16 km is about 10 miles and 80 km is about 50 miles. Colours
-                // are ARGB: a half-opaque stroke and a fill at alpha 0x0D, which is about 5%
-                // opacity.
-                AddCircle(0x7FFF0000, 0x0DFF0000, new LatLng(location.Latitude, location.Longitude), 16); // 10 miles
-                AddCircle(0x7FFFFF00, 0x0DFFFF00, new LatLng(location.Latitude, location.Longitude), 80); // 50 miles
-                //I havent found any evacuation zone around nuclear plants, so we are using CTBTO 
             }
 
             // The camera move is queued on the UI thread, while SelectLocationByName runs now. It
@@ -729,7 +736,7 @@ namespace com.brilavan.nuclearplants
                         {
                             PreloadBoundaries();
                             // Execute back to the main thread, but here, add the results to the map.
-                            Activity.RunOnUiThread(() =>
+                            Activity?.RunOnUiThread(() =>
                             {
                                 foreach (var kvp in polylineOptions)
                                 {

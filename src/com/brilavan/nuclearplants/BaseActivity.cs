@@ -54,11 +54,11 @@ namespace com.brilavan.nuclearplants
 		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
 		{
 			base.OnCreateView (inflater, container, savedInstanceState);
-			((Android.App.Activity)Activity).Title = Resources.GetString (Resource.String.aboutTitle);
+			Activity.Title = Resources.GetString (Resource.String.aboutTitle);
 			HasOptionsMenu = true;
 			var view = inflater.Inflate(Resource.Layout.AboutView, null);
 
-			var info = ((Android.Content.Context)Activity).PackageManager.GetPackageInfo(((Android.Content.Context)Activity).PackageName, 0);
+			var info = Activity.PackageManager.GetPackageInfo(Activity.PackageName, 0);
 			var version = info.VersionName;
 			var build = info.VersionCode;
 

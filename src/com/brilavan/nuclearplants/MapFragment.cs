@@ -814,7 +814,7 @@ namespace com.brilavan.nuclearplants
 
         public View GetInfoContents(Marker marker)
         {
-            View customInfoWindow = ((Activity)_parent.Activity).LayoutInflater.Inflate(Resource.Layout.custom_info_window, null);
+            View customInfoWindow = _parent.Activity.LayoutInflater.Inflate(Resource.Layout.custom_info_window, null);
 
             TextView txtTitle = (TextView)customInfoWindow.FindViewById(Resource.Id.InfoWindowTitle);
             txtTitle.Text = marker.Title;

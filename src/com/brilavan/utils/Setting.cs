@@ -30,7 +30,7 @@ namespace com.brilavan.utils
         public static string GetSetting(string name)
         {
             ISharedPreferences myprefs = PreferenceManager.GetDefaultSharedPreferences(MyApplication.AppContext);
-            return myprefs.GetString(name, (string)null);
+            return myprefs.GetString(name, null);
         }
     }
 }

@@ -93,12 +93,12 @@ namespace com.brilavan.nuclearplants
                     }
                 }
                 var zoomsetting = Setting.GetSetting(CurrentLocationZoom);
-                float zoomValure = 0;
+                float zoomValue = 0;
                 // TryParse returns false on a null setting, so the default zoom of 6 stays on
                 // first run.
-                if (float.TryParse(zoomsetting, NumberStyles.Any, number_format, out zoomValure))
+                if (float.TryParse(zoomsetting, NumberStyles.Any, number_format, out zoomValue))
                 {
-                    zoom = zoomValure;
+                    zoom = zoomValue;
                 }
 
 
@@ -345,8 +345,8 @@ namespace com.brilavan.nuclearplants
         private void MapCameraChanged(object sender, GoogleMap.CameraChangeEventArgs e)
         {
             CultureInfo number_format = new CultureInfo("en-US");
-            var Location = map.CameraPosition.Target;
-            string locationKey = Location.Latitude.ToString(number_format) + ';' + Location.Longitude.ToString(number_format);
+            var location = map.CameraPosition.Target;
+            string locationKey = location.Latitude.ToString(number_format) + ';' + location.Longitude.ToString(number_format);
             Setting.SetSetting(CurrentLocationCoordinates, locationKey);
 
             var zoom = map.CameraPosition.Zoom;
@@ -807,7 +807,7 @@ namespace com.brilavan.nuclearplants
         /// <summary>
         /// Returning null keeps the default window frame, so only GetInfoContents is used.
         /// </summary>
-        public View GetInfoWindow(Marker p0)
+        public View GetInfoWindow(Marker marker)
         {
             return null;
         }

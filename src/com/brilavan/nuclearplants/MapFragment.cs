@@ -762,8 +762,7 @@ namespace com.brilavan.nuclearplants
         {
 
             // Get the distance between cities using Haversine formula.  
-            int result = GetDistanceHaversineKm(fromLatitude, fromLongitude, toLatitude, toLongitude);
-            return (result);
+            return GetDistanceHaversineKm(fromLatitude, fromLongitude, toLatitude, toLongitude);
         }
 
         /// <summary>

@@ -59,12 +59,12 @@ namespace com.brilavan.utils
         public static void Show(Context context, string messageBoxText)
         {
             // OK-only dialog whose result is ignored.
-            Show(context, new Action<bool>(b => { }), messageBoxText, string.Empty, MessageBoxButton.OK);
+            Show(context, b => { }, messageBoxText, string.Empty, MessageBoxButton.OK);
         }
 
         public static void Show(Context context, string messageBoxText, string caption)
         {
-            Show(context, new Action<bool>(b => { }), messageBoxText, caption, MessageBoxButton.OK);
+            Show(context, b => { }, messageBoxText, caption, MessageBoxButton.OK);
         }
     }
 
